@@ -1,0 +1,10 @@
+namespace Printers
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            PrinterCollector.Execute("test.xml");
+        }
+    }
+}

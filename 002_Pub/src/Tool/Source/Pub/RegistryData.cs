@@ -21,7 +21,7 @@ namespace Evritra.TELREVEX.IA.Pub
 			{
 				//分支
 				RegistryKey myKey = Registry.LocalMachine;
-				RegistryKey key = myKey.OpenSubKey(dir,true);
+				RegistryKey key = myKey.OpenSubKey(dir);
 				string keyValue = key.GetValue(name).ToString();
 				return keyValue;
 			}
@@ -43,7 +43,7 @@ namespace Evritra.TELREVEX.IA.Pub
 			{
 				//分支
 				RegistryKey myKey = Registry.CurrentUser;
-				RegistryKey key = myKey.OpenSubKey(dir,true);
+				RegistryKey key = myKey.OpenSubKey(dir);
 				string keyValue = key.GetValue(name).ToString();		
 				return keyValue;
 			}
@@ -187,7 +187,7 @@ namespace Evritra.TELREVEX.IA.Pub
 				//分支
 				RegistryKey myKey = Registry.LocalMachine;
 
-				RegistryKey key = myKey.OpenSubKey(dir,true);
+				RegistryKey key = myKey.OpenSubKey(dir);
 					
 				string[] keyNames = key.GetSubKeyNames();
 					

@@ -43,6 +43,33 @@ namespace Tests
             helper.CloseXml();
         }
 
+        /// <summary>
+        /// GALTANO with the tables GaltaNo (as in version 1) and Operating System, that has no row when os is null.
+        /// </summary>
+        private static void WriteTwoTables(string fileName, string os)
+        {
+            XmlHelper helper = new XmlHelper();
+            helper.CreateXml(fileName);
+            helper.CreateSection("GALTANO");
+            helper.CreateTable("GaltaNo");
+            helper.InsertCols(1);
+            helper.CreateRow();
+            helper.InsertSTR("Computer Name", "PC1");
+            helper.CloseRow();
+            helper.CloseTable();
+            helper.CreateTable("Operating System");
+            helper.InsertCols(1);
+            if (os != null)
+            {
+                helper.CreateRow();
+                helper.InsertSTR("OS", os);
+                helper.CloseRow();
+            }
+            helper.CloseTable();
+            helper.CloseSection();
+            helper.CloseXml();
+        }
+
         [Fact]
         public void XmlExeWritesTheChangedAndTheEqualSections()
         {
@@ -71,6 +98,21 @@ namespace Tests
             Assert.True(XMLCompare.CompareVersions("GALTANO", "GaltaNo", 1, 0));
             Assert.False(compare.CompareVersions("PRINTERS", "Installed Printers"));
             Assert.False(XMLCompare.CompareVersions("PRINTERS", "Installed Printers", 1, 0));
+        }
+
+        [Fact]
+        public void OlderCompareReadsTheGivenVersions()
+        {
+            Compare compare = new Compare();
+
+            Assert.True(compare.CompareVersions("PRINTERS", "Installed Printers", 1, 1));
+            Assert.False(compare.CompareVersions("PRINTERS", "Installed Printers", 1, 0));
+            Assert.True(compare.CompareVersions("GALTANO", "", 1, 0));
+
+            WriteTwoTables("test_2.xml", "XP");
+            WriteTwoTables("test_3.xml", null);
+            Assert.True(compare.CompareVersions("GALTANO", "GaltaNo", 2, 3));
+            Assert.False(compare.CompareVersions("GALTANO", "", 2, 3));
         }
 
         [Fact]

@@ -31,9 +31,9 @@ namespace Evritra.TELREVEX.IA.XML
 
 				if(strSectionName.Trim()!="")
 				{
-					string strPath = System.Configuration.ConfigurationSettings.AppSettings["MetaDataFileName"];
+					string strPath = Source.Provider.SnapshotManager.Instance().GetPath(intVersion1);
 
-					XmlTextReader xtr = new XmlTextReader("d:\\MODEL_0000A0A_00A0000_00000000.XML");
+					XmlTextReader xtr = new XmlTextReader(strPath);
 					xtr.Read();
 
 					while(xtr.Read())
@@ -85,7 +85,7 @@ namespace Evritra.TELREVEX.IA.XML
 										{
 											break;
 										}
-										else if(xtr.Name.Trim()=="CHK")
+										else if(xtr.Name.Trim()=="CHK"&&xtr.Depth==2)
 										{
 											if(xtr.ReadString() == GetCHK(strSectionName, strTableName, intVersion2))
 											{
@@ -113,9 +113,9 @@ namespace Evritra.TELREVEX.IA.XML
 			{
 				if(strSectionName.Trim()!="")
 				{
-					string strPath = System.Configuration.ConfigurationSettings.AppSettings["MetaDataFileName"];
+					string strPath = Source.Provider.SnapshotManager.Instance().GetPath(intVersion);
 
-					XmlTextReader xtr = new XmlTextReader("d:\\MODEL_0000A0A_00A0000_00000000_1.XML");
+					XmlTextReader xtr = new XmlTextReader(strPath);
 					xtr.Read();
 
 					while(xtr.Read())
@@ -146,7 +146,9 @@ namespace Evritra.TELREVEX.IA.XML
 													}
 													else if(xtr.Name.Trim()=="CHK")
 													{
-														return xtr.ReadString();
+														string strCHK = xtr.ReadString();
+														xtr.Close();
+														return strCHK;
 													}
 												}
 											}
@@ -164,9 +166,11 @@ namespace Evritra.TELREVEX.IA.XML
 										{
 											break;
 										}
-										else if(xtr.Name.Trim()=="CHK")
+										else if(xtr.Name.Trim()=="CHK"&&xtr.Depth==2)
 										{
-											return xtr.ReadString();
+											string strCHK = xtr.ReadString();
+											xtr.Close();
+											return strCHK;
 										}
 									}
 								}

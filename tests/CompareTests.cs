@@ -101,6 +101,24 @@ namespace Tests
         }
 
         [Fact]
+        public void ASectionOrTableInOneVersionOnlyIsNotEqual()
+        {
+            WriteTwoTables("test_2.xml", "XP");
+            WriteTwoTables("test_3.xml", null);
+            XMLCompare compare = new XMLCompare();
+
+            compare.SetCHKList(1, 2);
+            Assert.Equal(2, compare.CompareVersionsForTreeViewDisplay("PRINTERS", ""));
+            Assert.Equal(1, compare.CompareVersionsForTreeViewDisplay("GALTANO", "Operating System"));
+
+            // Version 3 adds an empty table: the section's CHK stays the same.
+            compare.SetCHKList(1, 3);
+            Assert.False(compare.CompareVersions("GALTANO", ""));
+            compare.SetCHKList(3, 1);
+            Assert.False(compare.CompareVersions("GALTANO", ""));
+        }
+
+        [Fact]
         public void OlderCompareReadsTheGivenVersions()
         {
             Compare compare = new Compare();
@@ -134,7 +152,7 @@ namespace Tests
 
             Assert.Contains("Error: ", output.ToString());
             Assert.Contains("test_9.xml", output.ToString());
-            Assert.Equal(4, compare.CompareVersionsForTreeViewDisplay("GALTANO", "GaltaNo"));
+            Assert.Equal(2, compare.CompareVersionsForTreeViewDisplay("GALTANO", "GaltaNo"));
         }
     }
 }

@@ -174,6 +174,7 @@ namespace Evritra.TELREVEX.IA.XML
 								return CompareCHKs(xmlChk1, xmlChk2);
 							}
 						}
+						return CompareCHKs(xmlChk1, new XMLCHK());
 					}
 					continue;
 				}
@@ -191,7 +192,17 @@ namespace Evritra.TELREVEX.IA.XML
 								return CompareCHKs(xmlChk1, xmlChk2);
 							}
 						}
+						return CompareCHKs(xmlChk1, new XMLCHK());
 					}
+				}
+			}
+			for(int j=0; j<al2.Count; j++)
+			{
+				XMLCHK xmlChk2 = (XMLCHK)al2[j];
+				if(xmlChk2.SectionName.ToLower()==strSectionName.Trim().ToLower()
+					&&xmlChk2.TableName.ToLower()==strTableName.Trim().ToLower())
+				{
+					return CompareCHKs(new XMLCHK(), xmlChk2);
 				}
 			}
 			return 4;
@@ -236,6 +247,7 @@ namespace Evritra.TELREVEX.IA.XML
 		public bool CompareVersions(string strSectionName, string strTableName)
 		{
 			bool blnReturn = false;
+			int intCount = 0;
 			for(int i=0; i<al1.Count; i++)
 			{
 				XMLCHK xmlChk1 = (XMLCHK)al1[i];
@@ -243,6 +255,8 @@ namespace Evritra.TELREVEX.IA.XML
 				{
 					if(xmlChk1.SectionName.ToLower()==strSectionName.Trim().ToLower())
 					{
+						intCount++;
+						blnReturn = false;
 						for(int j=0; j<al2.Count; j++)
 						{
 							XMLCHK xmlChk2 = (XMLCHK)al2[j];
@@ -261,6 +275,10 @@ namespace Evritra.TELREVEX.IA.XML
 									return false;
 								}
 							}
+						}
+						if(!blnReturn)
+						{
+							return false;
 						}
 					}
 					continue;
@@ -289,7 +307,14 @@ namespace Evritra.TELREVEX.IA.XML
 					}
 				}
 			}
-			return blnReturn;
+			for(int j=0; j<al2.Count&&strTableName.Trim()==""; j++)
+			{
+				if(((XMLCHK)al2[j]).SectionName.ToLower()==strSectionName.Trim().ToLower())
+				{
+					intCount--;
+				}
+			}
+			return blnReturn&&intCount==0;
 		}
 
 		#region   比较两个版本中指定节点和表的CHK值

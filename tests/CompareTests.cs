@@ -10,6 +10,7 @@ namespace Tests
 {
     /// <summary>
     /// Version 1 (test_1.xml) and version 0 (test.xml): PRINTERS differs in one table, GALTANO after it is equal in both.
+    /// Versions 2 and 3 hold only GALTANO, with a second table that differs.
     /// </summary>
     public class CompareTests
     {
@@ -17,6 +18,8 @@ namespace Tests
         {
             WriteSnapshot("test_1.xml", "LPT1:");
             WriteSnapshot("test.xml", "LPT2:");
+            WriteTwoTables("test_2.xml", "XP");
+            WriteTwoTables("test_3.xml", null);
         }
 
         private static void WriteSnapshot(string fileName, string port)
@@ -33,14 +36,19 @@ namespace Tests
             helper.CloseTable();
             helper.CloseSection();
             helper.CreateSection("GALTANO");
+            WriteGaltaNo(helper);
+            helper.CloseSection();
+            helper.CloseXml();
+        }
+
+        private static void WriteGaltaNo(XmlHelper helper)
+        {
             helper.CreateTable("GaltaNo");
             helper.InsertCols(1);
             helper.CreateRow();
             helper.InsertSTR("Computer Name", "PC1");
             helper.CloseRow();
             helper.CloseTable();
-            helper.CloseSection();
-            helper.CloseXml();
         }
 
         /// <summary>
@@ -51,12 +59,7 @@ namespace Tests
             XmlHelper helper = new XmlHelper();
             helper.CreateXml(fileName);
             helper.CreateSection("GALTANO");
-            helper.CreateTable("GaltaNo");
-            helper.InsertCols(1);
-            helper.CreateRow();
-            helper.InsertSTR("Computer Name", "PC1");
-            helper.CloseRow();
-            helper.CloseTable();
+            WriteGaltaNo(helper);
             helper.CreateTable("Operating System");
             helper.InsertCols(1);
             if (os != null)
@@ -103,8 +106,6 @@ namespace Tests
         [Fact]
         public void ASectionOrTableInOneVersionOnlyIsNotEqual()
         {
-            WriteTwoTables("test_2.xml", "XP");
-            WriteTwoTables("test_3.xml", null);
             XMLCompare compare = new XMLCompare();
 
             compare.SetCHKList(1, 2);
@@ -126,9 +127,6 @@ namespace Tests
             Assert.True(compare.CompareVersions("PRINTERS", "Installed Printers", 1, 1));
             Assert.False(compare.CompareVersions("PRINTERS", "Installed Printers", 1, 0));
             Assert.True(compare.CompareVersions("GALTANO", "", 1, 0));
-
-            WriteTwoTables("test_2.xml", "XP");
-            WriteTwoTables("test_3.xml", null);
             Assert.True(compare.CompareVersions("GALTANO", "GaltaNo", 2, 3));
             Assert.False(compare.CompareVersions("GALTANO", "", 2, 3));
         }

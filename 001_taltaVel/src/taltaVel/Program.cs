@@ -41,7 +41,7 @@ namespace taltaVel
 
                 obj = mngobj.Properties["Model"].Value;
                 val = (obj == null) ? "Unknown" : obj.ToString();
-                if (val != null && val.Length == 0) val = "Unknown";
+                if (val.Length == 0) val = "Unknown";
                 helper.InsertASC("System Model", val);
 
                 obj = mngobj.Properties["UserName"].Value;
@@ -66,7 +66,7 @@ namespace taltaVel
                 obj = mngobj.Properties["Version"].Value;
                 tmp = (obj == null) ? "Unknown" : obj.ToString();
                 if (tmp.Length == 0) tmp = "Unknown";
-                if (val.Equals("Default System BIOS")) val = (tmp);
+                if (val.Equals("Default System BIOS")) val = tmp;
                 helper.InsertASC("BIOS Version", val);
             }
 
@@ -105,7 +105,7 @@ namespace taltaVel
             UInt16 addressWidth = 0;
 
             ManagementObjectSearcher srch = new ManagementObjectSearcher("select * from Win32_Processor");
-            String foo = "Unknown";
+            String cpuFamily = "Unknown";
             foreach (ManagementObject mngobj in srch.Get())
             {
                 var obj = mngobj.Properties["Architecture"].Value;
@@ -117,7 +117,7 @@ namespace taltaVel
                 addressWidth = UInt16.Parse(val);
 
                 obj = mngobj.Properties["Description"].Value;
-                foo = (obj == null) ? "Unknown" : obj.ToString();
+                cpuFamily = (obj == null) ? "Unknown" : obj.ToString();
             }
 
             String arch;
@@ -181,7 +181,7 @@ namespace taltaVel
 
                 obj = mngobj.Properties["OSType"].Value;
                 String osType = (obj == null) ? "18" : obj.ToString();
-                UInt16 wt = UInt16.Parse(osType);
+                UInt16 osTypeNumber = UInt16.Parse(osType);
                 UInt32 productType = 1;
                 try
                 {
@@ -203,11 +203,11 @@ namespace taltaVel
                 servicePack = (obj == null) ? null : obj.ToString();
                 UInt32 sp = 0;
                 if (servicePack != null) sp = UInt32.Parse(servicePack);
-                String sp1 = null;
+                String servicePackSuffix = null;
                 if (servicePackFull != null && sp != 0 && servicePack != null)
                 {
-                    sp1 = ".SP";
-                    sp1 += servicePack;
+                    servicePackSuffix = ".SP";
+                    servicePackSuffix += servicePack;
                 }
 
                 if (servicePack != null) spMajor = UInt16.Parse(servicePack);
@@ -216,61 +216,61 @@ namespace taltaVel
                 servicePack = (obj == null) ? null : obj.ToString();
                 if (servicePack != null) spMinor = UInt16.Parse(servicePack);
 
-                String os1 = null;
-                if (wt == 17)
+                String osCode = null;
+                if (osTypeNumber == 17)
                 {
                     if (major == 4 && minor == 10)
                     {
-                        os1 = "98";
+                        osCode = "98";
                         if (servicePackFull.Length >= 2)
                         {
                             if (servicePackFull[1] == 'A' || servicePackFull[1] == 'B')
-                                os1 += "SE";
+                                osCode += "SE";
                         }
                     }
 
                     if (major == 4 && minor == 90)
                     {
-                        os1 = "ME";
+                        osCode = "ME";
                     }
                 }
-                if (wt == 18)
+                if (osTypeNumber == 18)
                 {
-                    os1 = "NT";
+                    osCode = "NT";
 
                     if (major == 5 && minor == 0)
                     {
-                        os1 = "W2K";
+                        osCode = "W2K";
                         if (productType == 1)
                         {
-                            os1 += "-PRO";
+                            osCode += "-PRO";
                         }
                         else if ((productSuite & 0x00000002) != 0)
                         {
-                            os1 += "-ADVSRV";
+                            osCode += "-ADVSRV";
                         }
                         else
                         {
-                            os1 += "-SRV";
+                            osCode += "-SRV";
                         }
                     }
 
                     if (major == 5 && minor == 1)
                     {
-                        os1 = "WXP";
+                        osCode = "WXP";
                         if ((productSuite & 0x00000200) != 0)
                         {
-                            os1 += "-HOME";
+                            osCode += "-HOME";
                         }
                         else
                         {
-                            os1 += "-PRO";
+                            osCode += "-PRO";
                         }
                     }
 
                     if (major == 5 && minor == 2)
                     {
-                        os1 = "W2K3-STD";
+                        osCode = "W2K3-STD";
                     }
 
                     if (major == 6)
@@ -286,29 +286,29 @@ namespace taltaVel
                                     switch (pType)
                                     {
                                         case 0x00000001: // ProductUltimate
-                                            os1 = "VS-HOMEULT";
+                                            osCode = "VS-HOMEULT";
                                             break;
 
                                         case 0x00000002: // ProductHomeBasic
                                         case 0x00000005: // ProductHomeBasicN
-                                            os1 = "VS-HOMEBASIC";
+                                            osCode = "VS-HOMEBASIC";
                                             break;
 
                                         case 0x00000003: // ProductHomePremium
-                                            os1 = "VS-HOMEPREM";
+                                            osCode = "VS-HOMEPREM";
                                             break;
 
                                         case 0x00000006: // ProductBusiness
                                         case 0x00000010: // ProductBusinessN
-                                            os1 = "VS-BUS";
+                                            osCode = "VS-BUS";
                                             break;
 
                                         case 0x00000004: // ProductEnterprise
-                                            os1 = "VS-ENT";
+                                            osCode = "VS-ENT";
                                             break;
 
                                         case 0x0000000B: // ProductStarter
-                                            os1 = "VS-STARTER";
+                                            osCode = "VS-STARTER";
                                             break;
 
                                         case 0x00000007: // server editions
@@ -328,22 +328,22 @@ namespace taltaVel
                                         case 0x00000017:
                                         case 0x00000018:
                                         case 0x00000019:
-                                            os1 = "WINSRV2K8";
+                                            osCode = "WINSRV2K8";
                                             break;
 
                                         default:
-                                            os1 = "VS-BUS";
+                                            osCode = "VS-BUS";
                                             break;
                                     }
                                 }
                                 else
                                 {
-                                    os1 = "VS-BUS";
+                                    osCode = "VS-BUS";
                                 }
                             }
                             catch (Exception)
                             {
-                                os1 = "VS-BUS";
+                                osCode = "VS-BUS";
                             }
                         }
 
@@ -359,36 +359,36 @@ namespace taltaVel
                                     {
                                         case 0x00000001: // ProductUltimate
                                         case 0x0000001c: // ProductUltimateN
-                                            os1 = "WIN7-ULT";
+                                            osCode = "WIN7-ULT";
                                             break;
 
                                         case 0x00000006: // ProductBusiness
                                         case 0x00000010: // ProductBusinessN
-                                            os1 = "WIN7-BUS";
+                                            osCode = "WIN7-BUS";
                                             break;
 
                                         case 0x00000004: // ProductEnterprise
                                         case 0x0000001B: // ProductEnterpriseN
-                                            os1 = "WIN7-ENT";
+                                            osCode = "WIN7-ENT";
                                             break;
 
                                         case 0x00000002: // ProductHomeBasic
                                         case 0x00000005: // ProductHomeBasicN
-                                            os1 = "WIN7-HOMEBASIC";
+                                            osCode = "WIN7-HOMEBASIC";
                                             break;
 
                                         case 0x00000003: // ProductHomePremium
                                         case 0x0000001A: // ProductHomePremiumN
-                                            os1 = "WIN7-HOMEPREM";
+                                            osCode = "WIN7-HOMEPREM";
                                             break;
 
                                         case 0x0000000B: // ProductStarter
-                                            os1 = "WIN7-STARTER";
+                                            osCode = "WIN7-STARTER";
                                             break;
 
                                         case 0x00000030: // ProductProfessional
                                         case 0x00000031: // ProductProfessionalN
-                                            os1 = "WIN7-PRO";
+                                            osCode = "WIN7-PRO";
                                             break;
 
                                         case 0x00000007: // server editions
@@ -426,22 +426,22 @@ namespace taltaVel
                                         case 0x0000002C:
                                         case 0x0000002D:
                                         case 0x0000002E:
-                                            os1 = "WINSRV2K8-R2";
+                                            osCode = "WINSRV2K8-R2";
                                             break;
 
                                         default:
-                                            os1 = "WIN7-PRO";
+                                            osCode = "WIN7-PRO";
                                             break;
                                     }
                                 }
                                 else
                                 {
-                                    os1 = "WIN7-PRO";
+                                    osCode = "WIN7-PRO";
                                 }
                             }
                             catch (Exception)
                             {
-                                os1 = "WIN7-PRO";
+                                osCode = "WIN7-PRO";
                             }
                         }
 
@@ -458,29 +458,29 @@ namespace taltaVel
                                         case 0x00000004: // ProductEnterprise
                                         case 0x0000001B: // ProductEnterpriseN
                                         case 0x00000046: // ProductEnterpriseE
-                                            os1 = "WIN8-ENT";
+                                            osCode = "WIN8-ENT";
                                             break;
 
                                         case 0x00000030: // ProductProfessional
                                         case 0x00000031: // ProductProfessionalN
                                         case 0x00000045: // ProductProfessionalE
                                         case 0x00000067: // ProductProfessionalWMC
-                                            os1 = "WIN8-PRO";
+                                            osCode = "WIN8-PRO";
                                             break;
 
                                         default:
-                                            os1 = "WIN8";
+                                            osCode = "WIN8";
                                             break;
                                     }
                                 }
                                 else
                                 {
-                                    os1 = "WIN8";
+                                    osCode = "WIN8";
                                 }
                             }
                             catch (Exception)
                             {
-                                os1 = "WIN8";
+                                osCode = "WIN8";
                             }
                         }
 
@@ -497,29 +497,29 @@ namespace taltaVel
                                         case 0x00000004: // ProductEnterprise
                                         case 0x0000001B: // ProductEnterpriseN
                                         case 0x00000046: // ProductEnterpriseE
-                                            os1 = "WIN81-ENT";
+                                            osCode = "WIN81-ENT";
                                             break;
 
                                         case 0x00000030: // ProductProfessional
                                         case 0x00000031: // ProductProfessionalN
                                         case 0x00000045: // ProductProfessionalE
                                         case 0x00000067: // ProductProfessionalWMC
-                                            os1 = "WIN81-PRO";
+                                            osCode = "WIN81-PRO";
                                             break;
 
                                         default:
-                                            os1 = "WIN81";
+                                            osCode = "WIN81";
                                             break;
                                     }
                                 }
                                 else
                                 {
-                                    os1 = "WIN81";
+                                    osCode = "WIN81";
                                 }
                             }
                             catch (Exception)
                             {
-                                os1 = "WIN81";
+                                osCode = "WIN81";
                             }
                         }
                     }
@@ -537,39 +537,39 @@ namespace taltaVel
                                     case 0x00000004: // ProductEnterprise
                                     case 0x0000001B: // ProductEnterpriseN
                                     case 0x00000046: // ProductEnterpriseE
-                                        os1 = "WIN10-ENT";
+                                        osCode = "WIN10-ENT";
                                         break;
 
                                     case 0x00000030: // ProductProfessional
                                     case 0x00000031: // ProductProfessionalN
                                     case 0x00000045: // ProductProfessionalE
                                     case 0x00000067: // ProductProfessionalWMC
-                                        os1 = "WIN10-PRO";
+                                        osCode = "WIN10-PRO";
                                         break;
 
                                     default:
-                                        os1 = "WIN10";
+                                        osCode = "WIN10";
                                         break;
                                 }
                             }
                             else
                             {
-                                os1 = "WIN10";
+                                osCode = "WIN10";
                             }
                         }
                         catch (Exception)
                         {
-                            os1 = "WIN10";
+                            osCode = "WIN10";
                         }
                     }
 
-                    if (sp1 != null) os1 += sp1;
+                    if (servicePackSuffix != null) osCode += servicePackSuffix;
                 }
 
-                helper.InsertASC("OS", os1);
+                helper.InsertASC("OS", osCode);
                 helper.InsertASC("CPU Architecture", arch);
                 helper.InsertASC("CPU Address Width", addressWidth.ToString());
-                helper.InsertSTR("CPU Family", foo);
+                helper.InsertSTR("CPU Family", cpuFamily);
             }
 
             helper.CloseRow();

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Text;
 using System.IO;
 using System.Resources;
@@ -68,7 +67,7 @@ namespace Evritra.TELREVEX.IA.Pub
 		 * */
 		public static  string GetCultureName()
 		{
-			string strCultureName = Thread.CurrentThread.CurrentCulture.Name.ToString();
+			string strCultureName = Thread.CurrentThread.CurrentCulture.Name;
 
 			strCultureName = strCultureName.Replace("-", "_");
 			strCultureName = strCultureName.ToUpper();
@@ -202,12 +201,12 @@ namespace Evritra.TELREVEX.IA.Pub
 		{
             int iLenth = 39 - strName.Length;
 
-            string strLenth = "";
+            string strDots = "";
             for (int i = 0; i < iLenth; i++)
             {
-                strLenth += ".";
+                strDots += ".";
             }
-            return strLenth;
+            return strDots;
 		}
 		#endregion GetDots
 
@@ -242,7 +241,6 @@ namespace Evritra.TELREVEX.IA.Pub
         public static string GetOrderByItemNames(string strSectionName, string strTableName)
         {
             XmlTextReader tReaderFile = null;
-            ArrayList liNames = new ArrayList();
             int iSectioinDepth = 0;
             int iTableDepth = 0;
             string strNodeName = "";

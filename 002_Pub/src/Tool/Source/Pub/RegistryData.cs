@@ -12,7 +12,7 @@ namespace Evritra.TELREVEX.IA.Pub
 		/// <summary>
 		/// 读取HKLM注册表内容
 		/// </summary>
-		/// <param name="name">əś</param>
+		/// <param name="name">名称</param>
 		/// <param name="dir">目录</param>
 		/// <returns>信息</returns>
 		public static string GetRegistryDataHKLM(string name , string dir)
@@ -34,7 +34,7 @@ namespace Evritra.TELREVEX.IA.Pub
 		/// <summary>
 		/// 读取HKCU注册表内容
 		/// </summary>
-		/// <param name="name">əś</param>
+		/// <param name="name">名称</param>
 		/// <param name="dir">目录</param>
 		/// <returns>信息</returns>
 		public static string GetRegistryDataHKCU(string name , string dir)
@@ -56,7 +56,7 @@ namespace Evritra.TELREVEX.IA.Pub
 		/// <summary>
 		/// 写HKLM注册表
 		/// </summary>
-		/// <param name="name">əś</param>
+		/// <param name="name">名称</param>
 		/// <param name="keyValue">信息</param>
 		/// <param name="dir">目录</param>
 		public static void WriteRegistryHKLM(string name , string keyValue , string dir)
@@ -72,7 +72,7 @@ namespace Evritra.TELREVEX.IA.Pub
 		/// <summary>
 		/// 写HKCU注册表
 		/// </summary>
-		/// <param name="name">əś</param>
+		/// <param name="name">名称</param>
 		/// <param name="keyValue">信息</param>
 		/// <param name="dir">目录</param>
 		public static void WriteRegistryHKCU(string name , string keyValue , string dir)
@@ -88,7 +88,7 @@ namespace Evritra.TELREVEX.IA.Pub
 		/// <summary>
 		/// 删除HKLM注册表项
 		/// </summary>
-		/// <param name="name">əś</param>
+		/// <param name="name">名称</param>
 		/// <param name="dir">目录</param>
 		public static void DeleteRegistryHKLM(string name , string dir)
 		{
@@ -118,7 +118,7 @@ namespace Evritra.TELREVEX.IA.Pub
 		/// <summary>
 		/// 删除HKCU注册表项
 		/// </summary>
-		/// <param name="name">əś</param>
+		/// <param name="name">名称</param>
 		/// <param name="dir">目录</param>
 		public static void DeleteRegistryHKCU(string name , string dir)
 		{
@@ -176,7 +176,7 @@ namespace Evritra.TELREVEX.IA.Pub
 		/// <summary>
 		/// 查找HKLM注册表项
 		/// </summary>
-		/// <param name="name">əś</param>
+		/// <param name="name">名称</param>
 		/// <param name="dir">目录</param>
 		public static bool FindRegistryKeyHKLM(string name , string dir)
 		{

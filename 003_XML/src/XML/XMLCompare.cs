@@ -340,7 +340,7 @@ namespace Evritra.TELREVEX.IA.XML
 			string strAttributeName = "";
 			string strCHK = "";
 			int intDepth = 0;
-			string strSCName = "";
+			string strTBName = "";
 			XmlNodeType nt = XmlNodeType.None;
 			ResourceManager rm = GetResource();
 
@@ -414,7 +414,7 @@ namespace Evritra.TELREVEX.IA.XML
 								if(strType.ToUpper()=="TABLE"&&strAttributeName!=""&&intDepth==intSectionDepth+1)
 								{
 									//select chk value by table
-									strSCName=strAttributeName;
+									strTBName=strAttributeName;
 									intTableDepth = intDepth;
 								}
 							}
@@ -452,7 +452,7 @@ namespace Evritra.TELREVEX.IA.XML
 							{
 								if(strType.ToUpper()=="CHK"&&intDepth==intTableDepth+1&&strCHK!="")
 								{
-									string strCHK2 = GetCHK(strSectionName, strSCName, intVersion2);
+									string strCHK2 = GetCHK(strSectionName, strTBName, intVersion2);
 									if(strCHK.Trim()==strCHK2)
 									{
 										blnReturn = true;
@@ -487,7 +487,6 @@ namespace Evritra.TELREVEX.IA.XML
 		private static string GetCHK(string strSectionName, string strTableName, int intVersion)
 		{
 			XmlTextReader tr = null;			
-			ArrayList alTemp = new ArrayList();
 			int intSectionDepth = 0;
 			int intTableDepth = 0;
 			string strType = "";
@@ -596,8 +595,8 @@ namespace Evritra.TELREVEX.IA.XML
 			TextWriter sw = null;
 			string strFileName, strHtmlFileName;
 			ResourceManager rm = GetResource();
-			string strOnlyIn1Secs = "<TR><TD colSpan=\"2\" align=\"center\" class=\"type1\">"+rm.GetString("MSG_019")+"</TD></TR>";
-			string strOnlyIn2Secs = "<TR><TD colSpan=\"2\" align=\"center\" class=\"type2\">"+rm.GetString("MSG_020")+"</TD></TR>";
+			string strEqualSecs = "<TR><TD colSpan=\"2\" align=\"center\" class=\"type1\">"+rm.GetString("MSG_019")+"</TD></TR>";
+			string strDifferentSecs = "<TR><TD colSpan=\"2\" align=\"center\" class=\"type2\">"+rm.GetString("MSG_020")+"</TD></TR>";
 			bool blnAdd = false;
 			ArrayList alSecs1 = new ArrayList();
 			ArrayList alSecs2 = new ArrayList();
@@ -687,15 +686,15 @@ namespace Evritra.TELREVEX.IA.XML
 						{
 							if(blnTemp)
 							{
-								strOnlyIn1Secs = strOnlyIn1Secs+"<tr><td>"+xmlChk1.SectionName+"</td><td>"+xmlChk1.SectionName+"</td></tr>";
+								strEqualSecs = strEqualSecs+"<tr><td>"+xmlChk1.SectionName+"</td><td>"+xmlChk1.SectionName+"</td></tr>";
 								blnTemp = false;
 							}
-							strOnlyIn1Secs = strOnlyIn1Secs+"<tr><td>&nbsp;&nbsp;&nbsp;&nbsp;"+xmlChk1.TableName+"</td><td>&nbsp;&nbsp;&nbsp;&nbsp;"+xmlChk1.TableName+"</td></tr>";
-							strOnlyIn1Secs = strOnlyIn1Secs+"<tr><td>&nbsp;&nbsp;&nbsp;&nbsp;CHK: "+xmlChk1.CHK+"</td><td>&nbsp;&nbsp;&nbsp;&nbsp;CHK: "+xmlChk1.CHK+"</td></tr>";
+							strEqualSecs = strEqualSecs+"<tr><td>&nbsp;&nbsp;&nbsp;&nbsp;"+xmlChk1.TableName+"</td><td>&nbsp;&nbsp;&nbsp;&nbsp;"+xmlChk1.TableName+"</td></tr>";
+							strEqualSecs = strEqualSecs+"<tr><td>&nbsp;&nbsp;&nbsp;&nbsp;CHK: "+xmlChk1.CHK+"</td><td>&nbsp;&nbsp;&nbsp;&nbsp;CHK: "+xmlChk1.CHK+"</td></tr>";
 						}
 					}
 				}
-				strOnlyIn2Secs = strOnlyIn2Secs+"<tr><td width = \"50%\"><table cellSpacing=\"0\" cellPadding=\"0\" border=\"1\" width = \"100%\">";
+				strDifferentSecs = strDifferentSecs+"<tr><td width = \"50%\"><table cellSpacing=\"0\" cellPadding=\"0\" border=\"1\" width = \"100%\">";
 				for(int i=0; i<alSecs1.Count; i++)
 				{
 					blnTemp = true;
@@ -706,16 +705,16 @@ namespace Evritra.TELREVEX.IA.XML
 						{
 							if(blnTemp)
 							{
-								strOnlyIn2Secs = strOnlyIn2Secs+"<tr><td>"+xmlChk1.SectionName+"</td></tr>";
+								strDifferentSecs = strDifferentSecs+"<tr><td>"+xmlChk1.SectionName+"</td></tr>";
 								blnTemp = false;
 							}
-							strOnlyIn2Secs = strOnlyIn2Secs+"<tr><td>&nbsp;&nbsp;&nbsp;&nbsp;"+xmlChk1.TableName+"</td></tr>";
-							strOnlyIn2Secs = strOnlyIn2Secs+"<tr><td>&nbsp;&nbsp;&nbsp;&nbsp;CHK: "+xmlChk1.CHK+"</td></tr>";
+							strDifferentSecs = strDifferentSecs+"<tr><td>&nbsp;&nbsp;&nbsp;&nbsp;"+xmlChk1.TableName+"</td></tr>";
+							strDifferentSecs = strDifferentSecs+"<tr><td>&nbsp;&nbsp;&nbsp;&nbsp;CHK: "+xmlChk1.CHK+"</td></tr>";
 						}
 					}
 				}
-				strOnlyIn2Secs = strOnlyIn2Secs+"</table></td>";
-				strOnlyIn2Secs = strOnlyIn2Secs+"<td width = \"50%\"><table cellSpacing=\"0\" cellPadding=\"0\" border=\"1\" width = \"100%\">";
+				strDifferentSecs = strDifferentSecs+"</table></td>";
+				strDifferentSecs = strDifferentSecs+"<td width = \"50%\"><table cellSpacing=\"0\" cellPadding=\"0\" border=\"1\" width = \"100%\">";
 				for(int i=0; i<alSecs2.Count; i++)
 				{
 					blnTemp = true;
@@ -726,17 +725,17 @@ namespace Evritra.TELREVEX.IA.XML
 						{
 							if(blnTemp)
 							{
-								strOnlyIn2Secs = strOnlyIn2Secs+"<tr><td>"+xmlChk2.SectionName+"</td></tr>";
+								strDifferentSecs = strDifferentSecs+"<tr><td>"+xmlChk2.SectionName+"</td></tr>";
 								blnTemp = false;
 							}
-							strOnlyIn2Secs = strOnlyIn2Secs+"<tr><td>&nbsp;&nbsp;&nbsp;&nbsp;"+xmlChk2.TableName+"</td></tr>";
-							strOnlyIn2Secs = strOnlyIn2Secs+"<tr><td>&nbsp;&nbsp;&nbsp;&nbsp;CHK: "+xmlChk2.CHK+"</td></tr>";
+							strDifferentSecs = strDifferentSecs+"<tr><td>&nbsp;&nbsp;&nbsp;&nbsp;"+xmlChk2.TableName+"</td></tr>";
+							strDifferentSecs = strDifferentSecs+"<tr><td>&nbsp;&nbsp;&nbsp;&nbsp;CHK: "+xmlChk2.CHK+"</td></tr>";
 						}
 					}
 				}
-				strOnlyIn2Secs = strOnlyIn2Secs+"</table></td></tr>";
-				sw.WriteLine(strOnlyIn1Secs);
-				sw.WriteLine(strOnlyIn2Secs);
+				strDifferentSecs = strDifferentSecs+"</table></td></tr>";
+				sw.WriteLine(strEqualSecs);
+				sw.WriteLine(strDifferentSecs);
 				sw.WriteLine("</TABLE>");
 				sw.WriteLine("</body>");
 				sw.WriteLine("</html>");

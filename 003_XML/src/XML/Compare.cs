@@ -1,6 +1,5 @@
 using System;
 using System.Xml;
-using System.Configuration;
 using System.Resources;
 
 namespace Evritra.TELREVEX.IA.XML

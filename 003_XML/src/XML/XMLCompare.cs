@@ -42,7 +42,7 @@ namespace Evritra.TELREVEX.IA.XML
 			int intSectionDepth = 0;
 			int intTableDepth = 0;
 			string strType = "";
-			string strNodeValue = "";
+			string strClosingNode = "";
 			string strAttributeName = "";
 			string strCHK = "";
 			int intDepth = 0;
@@ -78,15 +78,15 @@ namespace Evritra.TELREVEX.IA.XML
 						}
 						else if(nt == XmlNodeType.EndElement)
 						{
-							strNodeValue = tr.Name;
+							strClosingNode = tr.Name;
 						}
 						intDepth = tr.Depth;
 
-						if(strNodeValue=="SECTION"&&nt==XmlNodeType.EndElement)
+						if(strClosingNode=="SECTION"&&nt==XmlNodeType.EndElement)
 						{
 							intSectionDepth = 0;
 						}
-						else if(strNodeValue=="TABLE"&&nt==XmlNodeType.EndElement)
+						else if(strClosingNode=="TABLE"&&nt==XmlNodeType.EndElement)
 						{
 							intTableDepth = 0;
 						}
@@ -336,7 +336,7 @@ namespace Evritra.TELREVEX.IA.XML
 			int intSectionDepth = 0;
 			int intTableDepth = 0;
 			string strType = "";
-			string strNodeValue = "";
+			string strClosingNode = "";
 			string strAttributeName = "";
 			string strCHK = "";
 			int intDepth = 0;
@@ -376,7 +376,7 @@ namespace Evritra.TELREVEX.IA.XML
 						}
 						else if(nt == XmlNodeType.EndElement)
 						{							
-							strNodeValue = tr.Name;
+							strClosingNode = tr.Name;
 						}
 						intDepth = tr.Depth;
 						if(intSectionDepth==0)
@@ -392,7 +392,7 @@ namespace Evritra.TELREVEX.IA.XML
 						}
 						else if(intTableDepth==0&&intSectionDepth>0)
 						{
-							if(strNodeValue.ToUpper()=="SECTION"&&nt==XmlNodeType.EndElement)
+							if(strClosingNode.ToUpper()=="SECTION"&&nt==XmlNodeType.EndElement)
 							{
 								tr.Close();
 								break;
@@ -407,7 +407,7 @@ namespace Evritra.TELREVEX.IA.XML
 							}
 							else
 							{
-								if(strNodeValue.ToUpper()=="TABLE"&&nt==XmlNodeType.EndElement)
+								if(strClosingNode.ToUpper()=="TABLE"&&nt==XmlNodeType.EndElement)
 								{
 									intTableDepth = 0;
 								}
@@ -421,13 +421,13 @@ namespace Evritra.TELREVEX.IA.XML
 						}
 						else if(intTableDepth>0&&intSectionDepth>0)
 						{
-							if(strNodeValue.ToUpper()=="SECTION"&&nt==XmlNodeType.EndElement)
+							if(strClosingNode.ToUpper()=="SECTION"&&nt==XmlNodeType.EndElement)
 							{
 								tr.Close();
 								break;
 							}
 
-							if(strNodeValue.ToUpper()=="TABLE"&&nt==XmlNodeType.EndElement)
+							if(strClosingNode.ToUpper()=="TABLE"&&nt==XmlNodeType.EndElement)
 							{
 								intTableDepth = 0;
 							}
@@ -490,7 +490,7 @@ namespace Evritra.TELREVEX.IA.XML
 			int intSectionDepth = 0;
 			int intTableDepth = 0;
 			string strType = "";
-			string strNodeValue = "";
+			string strClosingNode = "";
 			string strAttributeName = "";
 			string strCHK = "";
 			int intDepth = 0;
@@ -524,7 +524,7 @@ namespace Evritra.TELREVEX.IA.XML
 						}
 						else if(nt == XmlNodeType.EndElement)
 						{							
-							strNodeValue = tr.Name;
+							strClosingNode = tr.Name;
 						}
 						intDepth = tr.Depth;
 						if(intSectionDepth==0)
@@ -540,7 +540,7 @@ namespace Evritra.TELREVEX.IA.XML
 						}
 						else if(intTableDepth==0&&intSectionDepth>0)
 						{
-							if(strNodeValue.ToUpper()=="SECTION"&&nt==XmlNodeType.EndElement)
+							if(strClosingNode.ToUpper()=="SECTION"&&nt==XmlNodeType.EndElement)
 							{
 								tr.Close();
 								break;
@@ -556,7 +556,7 @@ namespace Evritra.TELREVEX.IA.XML
 						}
 						else if(intTableDepth>0&&intSectionDepth>0)
 						{
-							if(strNodeValue.ToUpper()=="SECTION"&&nt==XmlNodeType.EndElement)
+							if(strClosingNode.ToUpper()=="SECTION"&&nt==XmlNodeType.EndElement)
 							{
 								tr.Close();
 								break;

@@ -162,13 +162,13 @@ namespace Evritra.TELREVEX.IA.Pub
 			strBuilder.Append(GetTwoDigitString(dTime.Minute));
 			strBuilder.Append(GetTwoDigitString(dTime.Second));
 			strBuilder.Append("-");
-			Random rdForFourLastLetter = new Random();
+			Random rdForLastLetters = new Random();
 			
             double doubleLetter;
             
-            doubleLetter = 10 * rdForFourLastLetter.NextDouble();
+            doubleLetter = 10 * rdForLastLetters.NextDouble();
             string strLetter =  doubleLetter.ToString().Substring(0,1);
-            doubleLetter =  10 * rdForFourLastLetter.NextDouble();
+            doubleLetter =  10 * rdForLastLetters.NextDouble();
             strLetter = strLetter + doubleLetter.ToString().Substring(0,1);
             strBuilder.Append(strLetter);
 			return strBuilder.ToString();
